@@ -61,22 +61,22 @@ namespace SwMapsTemplateBuilder
         /// </summary>
         public static string NextLayerName()
         {
-            int lastDigit = 1;
+            int layerNumber = 1;
             bool foundName;
             do
             {
                 foundName = false;
                 foreach (Layer layer in Global.Layers)
                 {
-                    if (layer.Name == string.Format("Layer {0}", lastDigit))
+                    if (layer.Name == string.Format("Layer {0}", layerNumber))
                     {
                         foundName = true;
-                        lastDigit++;
+                        layerNumber++;
                         break;
                     }
                 }
             } while (foundName);
-            return string.Format("Layer {0}", lastDigit);
+            return string.Format("Layer {0}", layerNumber);
         }
         public override string ToString()
         {
