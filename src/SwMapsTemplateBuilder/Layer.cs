@@ -51,8 +51,7 @@ namespace SwMapsTemplateBuilder
             var colours = Enum.GetValues(typeof(KnownColor));
             // Any KnownColor can come out, including system colours such as Transparent or window
             // theme colours.
-            var color = Color.FromKnownColor((KnownColor)colours.GetValue(random.Next(colours.Length)));
-            return color;
+            return Color.FromKnownColor((KnownColor)colours.GetValue(random.Next(colours.Length)));
         }
         /// <summary>
         /// Returns the lowest free "Layer N" starting at 1, rescanning after each hit so list order
@@ -90,8 +89,7 @@ namespace SwMapsTemplateBuilder
                 source = "GPS";
             }
             // Example: "Layer 2 (Point, GPS)".
-            string layerString = string.Format("{0} ({1}, {2})", Name, FeatureType, source);
-            return layerString;
+            return string.Format("{0} ({1}, {2})", Name, FeatureType, source);
         }
 
     }

@@ -94,8 +94,7 @@ namespace SwMapsTemplateBuilder
                 Global.Layers.Add(layer);
             }
 
-            var attributes = db.Table<DbAttributeFields>();
-            foreach (var dbAtt in attributes)
+            foreach (var dbAtt in db.Table<DbAttributeFields>())
             {
                 // A row is added to the first layer with the same name; rows that name no layer
                 // are dropped.
@@ -112,8 +111,7 @@ namespace SwMapsTemplateBuilder
                 }
             }
 
-            var projectAttributes = db.Table<DbProjectAttributes>();
-            foreach (var dbAtt in projectAttributes)
+            foreach (var dbAtt in db.Table<DbProjectAttributes>())
             {
                 var newAtt = new string[2];
                 newAtt[0] = dbAtt.attr;
