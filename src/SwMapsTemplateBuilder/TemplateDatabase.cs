@@ -45,9 +45,9 @@ namespace SwMapsTemplateBuilder
             }
         }
 
-        public static string ToDbPointShape(string PointShape)
+        public static string ToDbPointShape(string pointShape)
         {
-            switch (PointShape)
+            switch (pointShape)
             {
                 case "Circle":
                     return "CIRCLE";
