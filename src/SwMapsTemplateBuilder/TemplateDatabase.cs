@@ -8,7 +8,7 @@ namespace SwMapsTemplateBuilder
 {
     class TemplateDatabase : IDisposable
     {
-        SQLite.SQLiteConnection db;
+        SQLiteConnection db;
 
         /// <summary>
         /// Opens the database at path and creates any missing table; tables that already exist are
@@ -106,7 +106,7 @@ namespace SwMapsTemplateBuilder
                     att.DataType = dbAtt.data_type;
                     // Splitting on "||" with RemoveEmptyEntries drops blank entries, so "a||||b"
                     // gives [a, b] and "" gives an empty list.
-                    att.Choices = dbAtt.field_choices.Split(new string[] {"||"}, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
+                    att.Choices = dbAtt.field_choices.Split(new string[] {"||"}, StringSplitOptions.RemoveEmptyEntries).ToList();
                     layer.Attributes.Add(att);
                 }
             }
@@ -148,7 +148,7 @@ namespace SwMapsTemplateBuilder
                 l.name = layer.Name;
                 l.point_color = layer.Color.ToArgb();
                 // A shape name that isn't mapped is stored as null.
-                l.point_shape = TemplateDatabase.ToDbPointShape(layer.PointShape);
+                l.point_shape = ToDbPointShape(layer.PointShape);
                 l.polygon_color = layer.Color.ToArgb();
                 db.Insert(l);
                 
