@@ -68,7 +68,7 @@ namespace SwMapsTemplateBuilder
             layersGroup.Controls.Add(new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, Controls = { addLayerButton, removeLayerButton } });
             var projectGroup = new GroupBox { Text = "Project attributes", Dock = DockStyle.Fill, Controls = { projectGrid } };
             var columns = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 4 };
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < columns.ColumnCount; i++)
             {
                 columns.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25));
             }
